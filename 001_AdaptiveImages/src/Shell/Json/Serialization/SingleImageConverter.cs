@@ -1,0 +1,93 @@
+using AdaptiveImages.Core;
+using AdaptiveImages.Models;
+using EPiServer.Core;
+using EPiServer.ServiceLocation;
+using System.Reflection;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace AdaptiveImages.Shell.Json.Serialization
+{
+    internal class SingleImageConverter : JsonConverter<SingleImage>
+    {
+        private static readonly Injected<IBlockPropertyFactory> _blockPropertyFactory;
+
+        /// <summary>
+        /// True unless the accessor target is the empty service provider used before the service
+        /// container is ready.
+        /// </summary>
+        private static bool HasBlockPropertyFactory
+        {
+            get
+            {
+                return _blockPropertyFactory.Accessor?.Target?.GetType().Name != "EmptyServiceProvider";
+            }
+        }
+
+        public override SingleImage? Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+        {
+            // With a service container the image is created as a proper block with a property bag;
+            // without one a plain instance is used.
+            var singleImage = HasBlockPropertyFactory
+                ? (SingleImage)_blockPropertyFactory.Service.Create(new Guid("bb4ba9aa-aa76-4167-91af-9e1f297076fb"))
+                : new SingleImage();
+
+            string? propertyName;
+            PropertyInfo? baseFeatureProperty = null;
+
+            // Reads until the input ends rather than stopping at EndObject, so all remaining
+            // tokens are consumed.
+            while (reader.Read())
+            {
+                switch (reader.TokenType)
+                {
+                    case JsonTokenType.PropertyName:
+                        propertyName = reader.GetString();
+                        if (string.IsNullOrWhiteSpace(propertyName))
+                        {
+                            throw new AdaptiveImagesException("Unexpected empty property name");
+                        }
+
+                        baseFeatureProperty = typeof(SingleImage).GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                        break;
+                    case JsonTokenType.String:
+                        if (baseFeatureProperty != null)
+                        {
+                            var propertyValueString = reader.GetString();
+                            baseFeatureProperty.SetValue(singleImage, propertyValueString);
+                        }
+                        break;
+                    case JsonTokenType.Number:
+                        if (baseFeatureProperty != null)
+                        {
+                            if (baseFeatureProperty.Name is "Width" or "Height")
+                            {
+                                baseFeatureProperty.SetValue(singleImage, reader.GetInt32());
+                            }
+                            else
+                            {
+                                baseFeatureProperty.SetValue(singleImage, reader.GetDouble());
+                            }
+                        }
+                        break;
+                }
+            }
+
+            // Values set through reflection above only update CLR properties; this syncs them into
+            // the property bag.
+            ImageConverterHelpers.PopulatePropertyBag(singleImage);
+            return singleImage;
+        }
+
+        public override void Write(Utf8JsonWriter writer, SingleImage? value, JsonSerializerOptions options)
+        {
+            if (value is not null)
+            {
+                var singleImage = value;
+                ImageConverterHelpers.WriteSingleImage(ref writer, singleImage, options);
+                // Flush pushes the written object to the output before the converter returns.
+                writer.Flush();
+            }
+        }
+    }
+}

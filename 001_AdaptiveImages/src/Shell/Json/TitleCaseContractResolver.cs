@@ -1,0 +1,19 @@
+using System.Globalization;
+using Newtonsoft.Json.Serialization;
+
+namespace AdaptiveImages.Shell.Json
+{
+    /// <summary>
+    /// Uses the invariant culture so the result does not depend on the server language.
+    /// </summary>
+    public class TitleCaseContractResolver : DefaultContractResolver
+    {
+        protected override string ResolvePropertyName(string propertyName)
+        {
+            var ti = CultureInfo.InvariantCulture.TextInfo;
+            // Capitalizes only the first letter of each word and leaves the rest as they are, so
+            // imageUrl becomes ImageUrl.
+            return ti.ToTitleCase(propertyName);
+        }
+    }
+}
