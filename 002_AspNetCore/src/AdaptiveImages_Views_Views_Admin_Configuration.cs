@@ -1,3 +1,4 @@
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCore.AdaptiveImages_Views_Views_Admin_Configuration), @"mvc.1.0.view", @"/AdaptiveImages.Views/Views/Admin/Configuration.cshtml")]
 #pragma warning disable 1591
 
 namespace AspNetCore
@@ -8,14 +9,8 @@ namespace AspNetCore
     using Microsoft.AspNetCore.Mvc;
     using Microsoft.AspNetCore.Mvc.Rendering;
     using Microsoft.AspNetCore.Mvc.ViewFeatures;
-    using EPiServer.Cms.Shell.UI.Mvc.Html;
-    using EPiServer.Cms.Shell.UI.Mvc;
-    using EPiServer.Shell;
     using EPiServer.DataAbstraction;
-    using EPiServer.DataAbstraction.Internal;
     using EPiServer.Framework.Localization;
-    using EPiServer.ImageLibrary.Internal;
-    using EPiServer.Cms.UI.Admin;
     using AdaptiveImages.Cache;
     using AdaptiveImages.Configuration;
     
@@ -28,30 +23,6 @@ namespace AspNetCore
     #line default
     #line hidden
     
-    #line 3 "/AdaptiveImages.Views/Views/Admin/Configuration.cshtml"
-    using AdaptiveImages.Managers.Models;
-    
-    #line default
-    #line hidden
-    
-    #line 4 "/AdaptiveImages.Views/Views/Admin/Configuration.cshtml"
-    using EPiServer.ImageLibrary.Internal.Models.JsonMapping;
-    
-    #line default
-    #line hidden
-    
-    #line 5 "/AdaptiveImages.Views/Views/Admin/Configuration.cshtml"
-    using EPiServer.ImageLibrary.Models;
-    
-    #line default
-    #line hidden
-    
-    #line 6 "/AdaptiveImages.Views/Views/Admin/Configuration.cshtml"
-    using EPiServer.Shell.Modules;
-    
-    #line default
-    #line hidden
-    
     #line 7 "/AdaptiveImages.Views/Views/Admin/Configuration.cshtml"
     using EPiServer.Shell.Services.Rest;
     
@@ -60,18 +31,6 @@ namespace AspNetCore
     
     #line 8 "/AdaptiveImages.Views/Views/Admin/Configuration.cshtml"
     using EPiServer.Web;
-    
-    #line default
-    #line hidden
-    
-    #line 9 "/AdaptiveImages.Views/Views/Admin/Configuration.cshtml"
-    using EPiServer.Web.Internal;
-    
-    #line default
-    #line hidden
-    
-    #line 10 "/AdaptiveImages.Views/Views/Admin/Configuration.cshtml"
-    using EPiServer.Web.Mvc.Html;
     
     #line default
     #line hidden

@@ -1,3 +1,4 @@
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCore.AdaptiveImages_Views_Views_Admin_Providers), @"mvc.1.0.view", @"/AdaptiveImages.Views/Views/Admin/Providers.cshtml")]
 #pragma warning disable 1591
 
 namespace AspNetCore

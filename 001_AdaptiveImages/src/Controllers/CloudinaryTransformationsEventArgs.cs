@@ -1,4 +1,3 @@
-using EPiServer.Events;
 using System.ComponentModel.DataAnnotations;
 using System.IO;
 

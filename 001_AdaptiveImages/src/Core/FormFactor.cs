@@ -6,6 +6,10 @@ namespace AdaptiveImages.Core
     public enum FormFactor
     {
         /// <summary>
+        /// No form factor
+        /// </summary>
+        None = 0,
+        /// <summary>
         /// Web
         /// </summary>
         Large = 1,
@@ -16,6 +20,10 @@ namespace AdaptiveImages.Core
         /// <summary>
         /// Phone
         /// </summary>
-        Small = 4
+        Small = 4,
+        /// <summary>
+        /// Every form factor
+        /// </summary>
+        All = Large | Medium | Small
     }
 }

@@ -34,6 +34,11 @@ public class AdaptiveImage : BlockData, IEquatable<AdaptiveImage>
 		Large = Medium;
 	}
 
+	/// <summary>
+	/// Set only when all three form factors are set.
+	/// </summary>
+	public bool IsSet() => Large?.IsSet() == true && Medium?.IsSet() == true && Small?.IsSet() == true;
+
 	#region Implementation
 
 	/// <summary>

@@ -2,7 +2,7 @@ namespace AdaptiveImages.Providers
 {
     /// <summary>
     /// Values are single bits with no zero member, so they can be OR-ed into a set; new members
-    /// need an unused power of two.
+    /// need an unused power of two. Default is the set of all of them.
     /// </summary>
     public enum ImageProviderMetaDataProperty
     {
@@ -30,5 +30,10 @@ namespace AdaptiveImages.Providers
         /// Copyright information for the image
         /// </summary>
         Copyright = 0b100000, 
+
+        /// <summary>
+        /// Every metadata property
+        /// </summary>
+        Default = Name | Filename | Description | Keywords | Copyright
     }
 }

@@ -293,10 +293,10 @@ namespace AdaptiveImages.Rendering
 
             var results = new StringBuilder();
 
-            // Each FormFactor value must match a property of the same name on the adaptive image,
-            // or an exception is thrown. Form factors with no image set are skipped and add no
-            // source.
-            foreach (FormFactor formFactor in Enum.GetValues(typeof(FormFactor)))
+            // Each of the three form factors must match a property of the same name on the adaptive
+            // image, or an exception is thrown. Form factors with no image set are skipped and add
+            // no source.
+            foreach (var formFactor in new[] { FormFactor.Large, FormFactor.Medium, FormFactor.Small })
             {
                 var property = adaptive.GetType().GetProperty(formFactor.ToString());
 

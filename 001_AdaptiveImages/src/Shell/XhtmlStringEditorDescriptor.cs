@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using AdaptiveImages.Configuration;
-using AdaptiveImages.Constants.FunctionalityToggleFeature;
 using EPiServer.Core;
 using EPiServer.Shell.ObjectEditing;
 using EPiServer.Shell.ObjectEditing.EditorDescriptors;

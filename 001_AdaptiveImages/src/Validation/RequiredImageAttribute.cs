@@ -171,10 +171,9 @@ public class RequiredImageAttribute : ImageValidationAttribute
         // Check if any specific form factor(s) is specified
         if (FormFactor > FormFactor.None)
         {
-            // Enum.GetValues also returns None and any combined members such as All; each name is
-            // used as an indexer key, and a non-SingleImage result counts as missing when its flag
-            // matches.
-            foreach (var formFactorValue in Enum.GetValues(typeof(FormFactor)))
+            // Each of the three form factors is used as an indexer key, and a non-SingleImage result
+            // counts as missing when its flag matches.
+            foreach (var formFactorValue in new[] { FormFactor.Large, FormFactor.Medium, FormFactor.Small })
             {
                 var singleImage = adaptiveImage[formFactorValue.ToString()] as SingleImage;
 

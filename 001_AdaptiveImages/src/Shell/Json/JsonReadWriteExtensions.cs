@@ -1,11 +1,11 @@
 using AdaptiveImages.Core;
+using AdaptiveImages.Helpers;
 using AdaptiveImages.Models;
 using AdaptiveImages.Shell.Json.Serialization;
 using EPiServer.Cms.Shell.Json.Internal;
 using EPiServer.Construction;
 using EPiServer.Core;
 using EPiServer.DataAbstraction;
-using EPiServer.Framework.Serialization.Json.Internal;
 using EPiServer.ServiceLocation;
 using Newtonsoft.Json;
 
@@ -36,7 +36,7 @@ namespace AdaptiveImages.Shell.Json
             return stringWriter.ToString();
         }
 
-        private static void WriteAsJsonObject(this JsonWriter jsonWriter, SingleImage singleImage, JsonSerializer serializer)
+        internal static void WriteAsJsonObject(this JsonWriter jsonWriter, SingleImage singleImage, JsonSerializer serializer)
         {
             jsonWriter.WriteStartObject();
 

@@ -1,0 +1,7 @@
+// Plain stand-in for the CMS API (not the real product): content with a version status.
+namespace EPiServer.Core;
+
+public interface IVersionable
+{
+    VersionStatus Status { get; set; }
+}
