@@ -8,7 +8,7 @@ namespace Site;
 
 public class HeaderAuthentication : AuthenticationHandler<AuthenticationSchemeOptions>
 {
-    public const string Scheme = "Header";
+    public const string SchemeName = "Header";
 
     public HeaderAuthentication(IOptionsMonitor<AuthenticationSchemeOptions> options, ILoggerFactory logger, UrlEncoder encoder)
         : base(options, logger, encoder)
@@ -21,10 +21,10 @@ public class HeaderAuthentication : AuthenticationHandler<AuthenticationSchemeOp
         if (string.IsNullOrWhiteSpace(roles))
             return Task.FromResult(AuthenticateResult.NoResult());
 
-        var identity = new ClaimsIdentity(Scheme);
+        var identity = new ClaimsIdentity(SchemeName);
         identity.AddClaim(new Claim(ClaimTypes.Name, "editor@example.org"));
         foreach (var role in roles.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
             identity.AddClaim(new Claim(ClaimTypes.Role, role));
-        return Task.FromResult(AuthenticateResult.Success(new AuthenticationTicket(new ClaimsPrincipal(identity), Scheme)));
+        return Task.FromResult(AuthenticateResult.Success(new AuthenticationTicket(new ClaimsPrincipal(identity), SchemeName)));
     }
 }

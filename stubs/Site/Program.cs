@@ -19,8 +19,8 @@ builder.Services.AddAdaptiveImages(settings =>
 builder.Services.AddControllersWithViews()
     .AddApplicationPart(typeof(IAdaptiveImageUrlBuilder).Assembly)
     .AddApplicationPart(typeof(AspNetCore.AdaptiveImages_Views_Views_Admin_Usages).Assembly);
-builder.Services.AddAuthentication(HeaderAuthentication.Scheme)
-    .AddScheme<AuthenticationSchemeOptions, HeaderAuthentication>(HeaderAuthentication.Scheme, null);
+builder.Services.AddAuthentication(HeaderAuthentication.SchemeName)
+    .AddScheme<AuthenticationSchemeOptions, HeaderAuthentication>(HeaderAuthentication.SchemeName, null);
 builder.Services.AddAuthorization();
 
 var app = builder.Build();

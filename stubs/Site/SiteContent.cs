@@ -37,7 +37,7 @@ public static class SiteContent
         page.Name = "Start";
         page.Hero = new AdaptiveImage
         {
-            Large = Picture("Harbour at dusk", top: 50, bottom: 950),
+            Large = Picture("Harbour at dusk", 0, 50, 1600, 950),
             Medium = Picture("Harbour at dusk"),
             Small = Picture("Harbour at dusk")
         };
@@ -62,18 +62,18 @@ public static class SiteContent
         swedish.Name = "Start (sv)";
         swedish.Hero = new AdaptiveImage
         {
-            Large = Picture("Hamnen i skymningen", top: 0, bottom: 900),
+            Large = Picture("Hamnen i skymningen", 0, 0, 1600, 900),
             Medium = Picture("Hamnen i skymningen"),
             Small = Picture("Hamnen i skymningen")
         };
-        swedish.Teaser = Picture("Båtar i hamnen", top: 100, bottom: 900);
+        swedish.Teaser = Picture("Båtar i hamnen", 300, 100, 1100, 900);
         repository.Save(swedish, SaveAction.Publish);
     }
 
     /// <summary>
-    /// The seeded image as the editor picks it, with an optional crop of its full width.
+    /// The seeded image as the editor picks it, with an optional crop.
     /// </summary>
-    public static SingleImage Picture(string alternateText, int? top = null, int? bottom = null) => new SingleImage
+    public static SingleImage Picture(string alternateText, int? left = null, int? top = null, int? right = null, int? bottom = null) => new SingleImage
     {
         Id = ImageGuid.ToString(),
         Provider = "optimizely",
@@ -81,9 +81,9 @@ public static class SiteContent
         Width = 1600,
         Height = 1000,
         AlternateText = alternateText,
-        Left = top.HasValue ? 0 : null,
+        Left = left,
         Top = top,
-        Right = top.HasValue ? 1600 : null,
+        Right = right,
         Bottom = bottom
     };
 

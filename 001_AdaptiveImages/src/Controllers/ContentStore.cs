@@ -116,7 +116,7 @@ namespace AdaptiveImages.Controllers
             // "photo.jpg" is not repeated as "photo.jpg (photo.jpg)".
             bool showFilename = !string.IsNullOrWhiteSpace(parameters.filename) && !parameters.filename.Equals(displayName, StringComparison.InvariantCultureIgnoreCase);
             // Omit filename part if the image ID was used as the name 
-            content.Name = $"{prefix}: {parameters.name} {(showFilename ? "($" + parameters.filename + ")" : null)}".Trim();
+            content.Name = $"{prefix}: {parameters.name} {(showFilename ? "(" + parameters.filename + ")" : null)}".Trim();
             // Publishing can fail content validation; the message is returned as an error payload
             // instead of a server error so the editor can show it.
             try
