@@ -25,6 +25,7 @@ public class SiteFixture : WebApplicationFactory<Program>
 
         UseKestrel(_port);
         StartServer();
+        CachePath = Path.Combine(Services.GetRequiredService<IWebHostEnvironment>().ContentRootPath, _cacheSetting);
     }
 
     /// <summary>
@@ -32,7 +33,7 @@ public class SiteFixture : WebApplicationFactory<Program>
     /// </summary>
     private readonly string _cacheSetting = "App_Data/tests-" + Guid.NewGuid().ToString("N");
 
-    public string CachePath => Path.Combine(Services.GetRequiredService<IWebHostEnvironment>().ContentRootPath, _cacheSetting);
+    public string CachePath { get; }
 
     public List<string> Log { get; } = new();
 
@@ -53,10 +54,9 @@ public class SiteFixture : WebApplicationFactory<Program>
 
     protected override void Dispose(bool disposing)
     {
-        var cachePath = CachePath;
         base.Dispose(disposing);
-        if (Directory.Exists(cachePath))
-            Directory.Delete(cachePath, true);
+        if (Directory.Exists(CachePath))
+            Directory.Delete(CachePath, true);
     }
 
     private sealed class RecordingLoggerProvider(List<string> log) : ILoggerProvider, ILogger
