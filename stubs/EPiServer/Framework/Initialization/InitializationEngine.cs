@@ -5,50 +5,23 @@ using EPiServer.Internal;
 namespace EPiServer.Framework.Initialization;
 
 /// <summary>
-/// Finds every [InitializableModule] class implementing IInitializableModule in the given
-/// assemblies (by default: this one and every loaded assembly that references it) and runs
-/// Initialize in dependency order ([ModuleDependency]), this assembly's modules first; Uninitialize
-/// runs in reverse order. The host calls Initialize once the service locator is set.
+/// Finds every [InitializableModule] class implementing IInitializableModule in this
+/// assembly and every loaded assembly that references it and runs
+/// Initialize in dependency order ([ModuleDependency]), this assembly's modules first. The host
+/// calls Initialize once the service locator is set.
 /// </summary>
 public class InitializationEngine
 {
-    private readonly IEnumerable<Assembly> _assemblies;
-    private List<IInitializableModule> _initialized;
-
-    public InitializationEngine(IEnumerable<Assembly> assemblies = null)
-    {
-        _assemblies = assemblies;
-    }
-
-    /// <summary>The module types in the order they run.</summary>
-    public IReadOnlyList<Type> Modules => Order(FindModules());
-
     public void Initialize()
     {
-        if (_initialized != null)
-            return;
-        _initialized = new List<IInitializableModule>();
-        foreach (var type in Modules)
-        {
-            var module = (IInitializableModule)Activator.CreateInstance(type);
-            module!.Initialize(this);
-            _initialized.Add(module);
-        }
-    }
-
-    public void Uninitialize()
-    {
-        if (_initialized == null)
-            return;
-        for (var i = _initialized.Count - 1; i >= 0; i--)
-            _initialized[i].Uninitialize(this);
-        _initialized = null;
+        foreach (var type in Order(FindModules()))
+            ((IInitializableModule)Activator.CreateInstance(type))!.Initialize(this);
     }
 
     private List<Type> FindModules()
     {
         var self = typeof(InitializationEngine).Assembly;
-        var assemblies = _assemblies?.Distinct().ToList() ?? LoadedTypes.Assemblies().ToList();
+        var assemblies = LoadedTypes.Assemblies().ToList();
         if (!assemblies.Contains(self))
             assemblies.Insert(0, self);
         return assemblies

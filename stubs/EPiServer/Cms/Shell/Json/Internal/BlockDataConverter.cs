@@ -9,7 +9,7 @@ namespace EPiServer.Cms.Shell.Json.Internal;
 /// <summary>
 /// Reads a JSON object into a block: each JSON property sets the block property of that name
 /// (ignoring case); JSON objects for nested block properties are read into the nested blocks.
-/// Unknown names are skipped. Writes a block as an object of its property values.
+/// Unknown names are skipped.
 /// </summary>
 public class BlockDataConverter : JsonConverter
 {
@@ -36,23 +36,9 @@ public class BlockDataConverter : JsonConverter
         return block;
     }
 
-    public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
-    {
-        if (value is not BlockData block)
-        {
-            writer.WriteNull();
-            return;
-        }
+    public override bool CanWrite => false;
 
-        writer.WriteStartObject();
-        foreach (var property in block.Property)
-        {
-            writer.WritePropertyName(property.Name);
-            serializer.Serialize(writer, property.Value);
-        }
-
-        writer.WriteEndObject();
-    }
+    public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();
 
     private BlockData CreateBlock(Type blockType)
     {
