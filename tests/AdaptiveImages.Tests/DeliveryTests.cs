@@ -1,7 +1,9 @@
 using System.Net;
 using AdaptiveImages.Core;
+using AdaptiveImages.Initialization;
 using AdaptiveImages.Providers;
 using AdaptiveImages.Rendering;
+using Microsoft.Extensions.DependencyInjection;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using Site;
@@ -65,6 +67,8 @@ public class DeliveryTests(SiteFixture site)
     [Fact]
     public void TheStartRegistersTheCmsProvidersUnderNamesResolvedInAnyCase()
     {
+        // A second start in the same process finds the providers registered already.
+        new ServiceCollection().AddAdaptiveImages();
         var provider = ImageProviderFactory.Instance.Resolve("EpiServer");
 
         Assert.IsType<EpiserverImageProvider>(provider);
