@@ -32,9 +32,9 @@ namespace AspNetCore
             {
                 WriteLiteral("\r\n<p><strong>");
                 Write(Model.Usages.Content.Count);
-                WriteLiteral("</strong> usages found among ");
+                WriteLiteral("</strong> image properties use the image; ");
                 Write(Model.Usages.TotalCount);
-                WriteLiteral(" content items in ");
+                WriteLiteral(" content usages searched in ");
                 Write(Model.Usages.Duration.ToString("0.###", CultureInfo.InvariantCulture));
                 WriteLiteral(" seconds.</p>\r\n\r\n<div class=\"epi-uif-data-table__table mdc-data-table\">\r\n    <table class=\"epi-uif-data-table-content mdc-data-table__table\">\r\n        <thead class=\"epi-uif-data-table-header-row rmwc-data-table__head\">\r\n            <tr class=\"rmwc-data-table__row mdc-data-table__header-row\">\r\n                <th class=\"epi-uif-data-table-column-header-cell rmwc-data-table__cell mdc-data-table__header-cell\">Content</th>\r\n                <th class=\"epi-uif-data-table-column-header-cell rmwc-data-table__cell mdc-data-table__header-cell\">Property</th>\r\n            </tr>\r\n        </thead>\r\n        <tbody class=\"epi-uif-data-table-body mdc-data-table__content\">\r\n");
                 foreach (var usage in Model.Usages.Content)
