@@ -32,16 +32,6 @@ public class ContentTypeRepository : IContentTypeRepository, IContentTypeReposit
 
     public ContentType Load(Guid guid) => Find(t => t.GUID == guid);
 
-    /// <summary>All content types found so far.</summary>
-    public IReadOnlyList<ContentType> List()
-    {
-        lock (_lock)
-        {
-            Refresh();
-            return _contentTypes.ToList();
-        }
-    }
-
     private ContentType Find(Func<ContentType, bool> match)
     {
         lock (_lock)
