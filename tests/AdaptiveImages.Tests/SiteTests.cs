@@ -146,6 +146,7 @@ public class SiteTests(SiteFixture site)
         var providers = await admin.GetStringAsync("/AdaptiveImages/Admin/Providers");
         Assert.Contains("<code>optimizely</code>", providers);
         Assert.Contains("<code>episerver</code>", providers);
+        Assert.Contains("<a href=\"/AdaptiveImages/Admin/Configuration\">Configuration</a>", providers);
         Assert.Contains("<code>1,024 px</code>", await admin.GetStringAsync("/AdaptiveImages/Admin/Configuration"));
 
         var usages = await admin.GetStringAsync($"/AdaptiveImages/Admin/Usages?provider=optimizely&imageId={ImageId}");
