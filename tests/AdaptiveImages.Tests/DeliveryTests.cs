@@ -1,4 +1,5 @@
 using System.Net;
+using AdaptiveImages.Cache;
 using AdaptiveImages.Core;
 using AdaptiveImages.Initialization;
 using AdaptiveImages.Providers;
@@ -62,6 +63,20 @@ public class DeliveryTests(SiteFixture site)
         Assert.NotEmpty(CachedFiles());
         Assert.Equal(HttpStatusCode.OK, (await site.Client("CmsAdmins").GetAsync(delete)).StatusCode);
         Assert.Empty(CachedFiles());
+    }
+
+    [Fact]
+    public async Task TheCacheReplacesAVariantWholeAndTheAdminDeleteFindsIdsThatFilenamesFlatten()
+    {
+        var cache = site.Services.GetRequiredService<IImageCache>();
+        await cache.Save(new MemoryStream(new byte[200]), "optimizely", "folder/image", 100);
+        await cache.Save(new MemoryStream(new byte[50]), "optimizely", "folder/image", 100);
+
+        var folder = Path.Combine(site.CachePath, "optimizely");
+        Assert.Equal(50, new FileInfo(Assert.Single(Directory.GetFiles(folder, "folder_image_*"))).Length);
+
+        Assert.Equal(HttpStatusCode.OK, (await site.Client("CmsAdmins").GetAsync("/AdaptiveImages/Admin/Cache/Delete?provider=optimizely&imageId=folder/image")).StatusCode);
+        Assert.Empty(Directory.GetFiles(folder, "folder_image_*"));
     }
 
     [Fact]

@@ -28,6 +28,12 @@ public class JsonTests(SiteFixture site)
 
         Assert.True(single.Equals(System.Text.Json.JsonSerializer.Deserialize<SingleImage>(System.Text.Json.JsonSerializer.Serialize(single))));
         Assert.True(adaptive.Equals(System.Text.Json.JsonSerializer.Deserialize<AdaptiveImage>(System.Text.Json.JsonSerializer.Serialize(adaptive))));
+
+        // Nested in an array, each image is read up to its own end.
+        var singles = System.Text.Json.JsonSerializer.Deserialize<SingleImage[]>(System.Text.Json.JsonSerializer.Serialize(new[] { single, SiteContent.Picture("Second") }));
+        Assert.Equal(new[] { "Harbour", "Second" }, singles.Select(x => x.AlternateText));
+        var adaptives = System.Text.Json.JsonSerializer.Deserialize<AdaptiveImage[]>(System.Text.Json.JsonSerializer.Serialize(new[] { adaptive, adaptive }));
+        Assert.True(adaptives.Length == 2 && adaptive.Equals(adaptives[1]));
     }
 
     [Fact]

@@ -42,6 +42,16 @@ public class RenderingTests
     }
 
     [Fact]
+    public void APartialCropKeepsTheOtherEdgesOfTheEarlierCrop()
+    {
+        var settings = new ImageRenderSettings(Image(1000, 800), new CropSettings { Left = 100, Top = 100, Right = 700, Bottom = 500 });
+
+        settings.Crop(new CropSettings { Right = 600 });
+
+        Assert.Equal((100, 100, 600, 500), (settings.Cropping.Left, settings.Cropping.Top, settings.Cropping.Right, settings.Cropping.Bottom));
+    }
+
+    [Fact]
     public void TheEditorsCropIsTweakedToProportionsAroundItsCentre()
     {
         var image = Image(1000, 800);

@@ -31,6 +31,7 @@ public class SiteTests(SiteFixture site)
         var single = Section(html, "single");
         Assert.Contains("alt=\"Boats in the harbour\"", single);
         Assert.Contains("width=\"300\"", single);
+        Assert.Contains("width=\"1023\"", Section(html, "medium"));
 
         var adaptive = Section(html, "adaptive");
         Assert.StartsWith("<picture>", adaptive);

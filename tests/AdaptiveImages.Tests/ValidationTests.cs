@@ -30,8 +30,8 @@ public class ValidationTests(SiteFixture site)
         Assert.Equal("Required property: Hero", Check(new RequiredImageAttribute(), largeOnly));
         Assert.Null(Check(new RequiredImageAttribute(FormFactor.Large), largeOnly));
         Assert.Equal("\"Hero\" requires images for: Large, Small", Check(new RequiredImageAttribute(FormFactor.Large | FormFactor.Small), mediumOnly));
-        Assert.Equal("Alternate text is required for Hero.", Check(new RequiredImageAttribute(), SiteContent.Picture(null)));
-        Assert.Null(Check(new RequiredImageAttribute { AlternateText = false }, SiteContent.Picture(null)));
+        Assert.Equal("Alternate text is required for Hero.", Check(new RequiredImageAttribute { AlternateText = true }, SiteContent.Picture(null)));
+        Assert.Null(Check(new RequiredImageAttribute(), SiteContent.Picture(null)));
         Assert.Throws<NotSupportedException>(() => Check(new RequiredImageAttribute(FormFactor.Small), SiteContent.Picture("Harbour")));
     }
 

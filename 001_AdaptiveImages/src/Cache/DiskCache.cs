@@ -224,9 +224,8 @@ namespace AdaptiveImages.Cache
             // The stream may already have been read by the caller, so it is rewound to copy the
             // whole image.
             image.Position = 0;
-            // OpenWrite does not truncate an existing file, so a shorter image written over a
-            // longer one leaves the old trailing bytes.
-            using (var fs = System.IO.File.OpenWrite(path))
+            // Create truncates an existing file, so a shorter image replaces a longer one whole.
+            using (var fs = System.IO.File.Create(path))
             {
                 await image.CopyToAsync(fs);
             }
@@ -260,9 +259,10 @@ namespace AdaptiveImages.Cache
                 }
 
                 var count = 0;
-                // Matches every variant of this image ID, but also any other ID that begins with
-                // this ID followed by an underscore.
-                foreach (var file in Directory.EnumerateFiles(folder, imageId + "_*"))
+                // Matches every variant of this image ID, trimmed and with slashes flattened as in
+                // the saved filenames, but also any other ID that begins with this ID followed by
+                // an underscore.
+                foreach (var file in Directory.EnumerateFiles(folder, imageId.Trim().Replace("/", "_").Replace("\\", "_") + "_*"))
                 {
                     if (string.IsNullOrWhiteSpace(file)) continue;
                     _logger.Debug($"Deleting cached image: {file}...");

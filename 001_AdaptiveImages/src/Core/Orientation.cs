@@ -16,6 +16,6 @@ namespace AdaptiveImages.Core
         /// <summary>
         /// Width and height are equal
         /// </summary>
-        Square = 2
+        Square = 3
     }
 }

@@ -167,7 +167,7 @@ internal static class ImageProcessingUtil
         if (width is not null || height is not null)
         {
             var finalWidth = width ?? image.Width;
-            var finalHeight = height ?? (finalWidth / image.Width) * image.Height;
+            var finalHeight = height ?? finalWidth * image.Height / image.Width;
 
             // With ResizeMode.Min, the image is scaled to fit the requested size without being
             // enlarged past its original dimensions.

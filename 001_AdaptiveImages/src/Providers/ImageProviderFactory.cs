@@ -118,10 +118,10 @@ namespace AdaptiveImages.Providers
             }
 
             // For some reason, Azure seems to URL encode the provider key :-(
-            string escaped = Uri.EscapeUriString(key);
-            if (_providers.ContainsKey(escaped))
+            string unescaped = Uri.UnescapeDataString(key);
+            if (_providers.ContainsKey(unescaped))
             {
-                return _providers[escaped];
+                return _providers[unescaped];
             }
 
             return null;
@@ -143,16 +143,16 @@ namespace AdaptiveImages.Providers
 
         public bool Contains(string providerName)
         {
-            // Unlike Resolve, this and the indexer use the name exactly as given. A name with
-            // capitals will not match, because the keys are stored in lower case.
-            return _providers.ContainsKey(providerName);
+            // Like Resolve, this and the indexer match the name in any case, as the keys are
+            // stored in lower case.
+            return _providers.ContainsKey(providerName.ToLower());
         }
 
         public IImageProvider this[string providerName]
         {
             get
             {
-                return _providers[providerName];
+                return _providers[providerName.ToLower()];
             }
         }
     }

@@ -82,10 +82,9 @@ namespace AdaptiveImages.Rendering
             object content = property.GetValue(model);
 
             StringBuilder sb = new StringBuilder();
-            // Relies on FormFactor values other than the combined flag matching property names on
-            // the adaptive image, and on Large, Medium, Small running in that order to build
-            // sources before the fallback img.
-            foreach (FormFactor ff in Enum.GetValues(typeof(FormFactor)))
+            // The three form factors match property names on the adaptive image, and run Large,
+            // Medium, Small in that order to build sources before the fallback img.
+            foreach (FormFactor ff in new[] { FormFactor.Large, FormFactor.Medium, FormFactor.Small })
             {
 
                 SingleImage image = (SingleImage)content.GetType().GetProperty(ff.ToString()).GetValue(content);

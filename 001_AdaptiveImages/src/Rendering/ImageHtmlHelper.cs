@@ -45,12 +45,17 @@ namespace AdaptiveImages.Rendering
                     // Otherwise the third member is tried, which covers deeper paths such as
                     // model.Block.Adaptive.Large.
                     if (containingInstance?.GetType()?.GetProperty(pi.Name) != null || content?.GetType()?.GetProperty(pi.Name) != null)
+                    {
                         containingInstance = pi.GetValue(containingInstance ?? content);
+                        // A form factor of an adaptive image is read from that adaptive image,
+                        // with the constraints of its property on the view model.
+                        if (containingInstance is AdaptiveImage adaptiveImage)
+                            (adaptive, containingInstance) = (adaptiveImage, content);
+                    }
                     else
                     {
-                        // adaptive is never assigned in this method and containingInstance is
-                        // still null here, so the third member is only reached through the branch
-                        // below.
+                        // containingInstance is still null here, so the third member is only
+                        // reached through the branch below.
                         if (containingInstance is AdaptiveImage && members.Length > 2 && members[2] is PropertyInfo inner)
                             containingInstance = inner.GetValue(containingInstance ?? content);
                         else

@@ -489,17 +489,17 @@ namespace AdaptiveImages.Rendering
             // Replace existing crop settings dimensions with any new ones defined
             if (Cropped)
             {
-                if (cropSettings.Left.HasValue)
+                if (!cropSettings.Left.HasValue)
                     cropSettings.Left = cropSettings.Left ?? Cropping.Left ?? default(int);
 
-                if (cropSettings.Right.HasValue)
-                    cropSettings.Right = cropSettings.Right ?? Cropping.Left ?? default(int);
+                if (!cropSettings.Right.HasValue)
+                    cropSettings.Right = cropSettings.Right ?? Cropping.Right ?? default(int);
 
-                if (cropSettings.Top.HasValue)
+                if (!cropSettings.Top.HasValue)
                     cropSettings.Top = cropSettings.Top ?? Cropping.Top ?? default(int);
 
-                if (cropSettings.Bottom.HasValue)
-                    cropSettings.Bottom = cropSettings.Bottom ?? Cropping.Top ?? default(int);
+                if (!cropSettings.Bottom.HasValue)
+                    cropSettings.Bottom = cropSettings.Bottom ?? Cropping.Bottom ?? default(int);
             }
 
             Cropping = cropSettings;

@@ -48,10 +48,11 @@ namespace AdaptiveImages.Validation;
 public class RequiredImageAttribute : ImageValidationAttribute
 {
     /// <summary>
-    /// Per-call state kept on the attribute instance; it is reset at the start of every IsValid, so
-    /// one instance validating in parallel could mix results.
+    /// Per-call state, reset at the start of every IsValid and kept per thread, so one instance
+    /// validating in parallel does not mix results.
     /// </summary>
-    private List<string> _failedFormFactors;
+    [ThreadStatic]
+    private static List<string> _failedFormFactors;
 
     /// <summary>
     /// Gets or sets a value indicating whether to validate image and alternate text
@@ -64,7 +65,7 @@ public class RequiredImageAttribute : ImageValidationAttribute
     /// public virtual AdaptiveImage HeroImage { get; set; }
     /// </code>
     /// </example>
-    public bool AlternateText { get; set; } = true;
+    public bool AlternateText { get; set; }
 
     /// <summary>
     /// Gets or sets a value indicating whether to validate images

@@ -21,7 +21,7 @@ public class StartPage : PageData
     [Display(Name = "Teaser image")]
     [Size(300, 300)]
     [Proportions(1, 1)]
-    [RequiredImage]
+    [RequiredImage(AlternateText = true)]
     [CultureSpecificImage(Images = true)]
     public virtual SingleImage Teaser { get; set; } = new SingleImage();
 

@@ -59,7 +59,7 @@ namespace AdaptiveImages.Providers.Optimizely
         public virtual string Name => "episerver";
         public virtual string DisplayName => "Optimizely";
         public virtual IList<IImageProviderOption> Options { get; private set; }
-        public virtual ImageProviderMetaDataProperty MetadataProperties => ImageProviderMetaDataProperty.All;
+        public virtual ImageProviderMetaDataProperty MetadataProperties => ImageProviderMetaDataProperty.Default;
 
         public virtual Task<IImageProviderAssetData> DownloadAsync(string id)
         {

@@ -11,9 +11,9 @@ namespace AdaptiveImages.Shell.Json
         protected override string ResolvePropertyName(string propertyName)
         {
             var ti = CultureInfo.InvariantCulture.TextInfo;
-            // Capitalizes only the first letter of each word and leaves the rest as they are, so
-            // imageUrl becomes ImageUrl.
-            return ti.ToTitleCase(propertyName);
+            // Capitalizes only the first letter and leaves the rest as they are, so imageUrl
+            // becomes ImageUrl.
+            return ti.ToUpper(propertyName[0]) + propertyName[1..];
         }
     }
 }

@@ -79,7 +79,8 @@ namespace AdaptiveImages.Shell.Json.Serialization
 
         /// <summary>
         /// Any object value whose preceding property name matches an AdaptiveImage property,
-        /// ignoring case, is read as a SingleImage; other tokens are skipped.
+        /// ignoring case, is read as a SingleImage; other tokens are skipped. Returns on the
+        /// adaptive image's own EndObject.
         /// </summary>
         public override AdaptiveImage? Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
         {
@@ -87,7 +88,7 @@ namespace AdaptiveImages.Shell.Json.Serialization
 
             string? propertyName = null;
 
-            while (reader.Read())
+            while (reader.Read() && reader.TokenType != JsonTokenType.EndObject)
             {
                 switch (reader.TokenType)
                 {

@@ -35,9 +35,8 @@ namespace AdaptiveImages.Shell.Json.Serialization
             string? propertyName;
             PropertyInfo? baseFeatureProperty = null;
 
-            // Reads until the input ends rather than stopping at EndObject, so all remaining
-            // tokens are consumed.
-            while (reader.Read())
+            // Reads up to the image's own EndObject, so the tokens after it are left to the caller.
+            while (reader.Read() && reader.TokenType != JsonTokenType.EndObject)
             {
                 switch (reader.TokenType)
                 {
