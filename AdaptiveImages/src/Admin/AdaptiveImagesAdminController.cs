@@ -95,17 +95,17 @@ namespace AdaptiveImages.Admin
                 stopWatch.Start();
 
                 var typeRepository = ServiceLocator.Current.GetInstance<IContentTypeRepository>();
-                var loader = ServiceLocator.Current.GetInstance<IContentModelUsage>();
-                var lucene = ServiceLocator.Current.GetInstance<IContentLoader>();
+                var contentModelUsage = ServiceLocator.Current.GetInstance<IContentModelUsage>();
+                var contentLoader = ServiceLocator.Current.GetInstance<IContentLoader>();
                 var imageType = typeRepository.Load<SingleImage>();
 
                 // Lists content whose type is the one registered for SingleImage; TotalCount below
                 // is the number of these usage rows, not of distinct content items.
-                var usages = loader.ListContentOfContentType(imageType);
+                var usages = contentModelUsage.ListContentOfContentType(imageType);
 
                 // Usage rows can repeat a content item, so IDs are deduplicated before each item
                 // is loaded.
-                var content = usages.Select(x => x.ContentLink.ID).Distinct().Select(x => lucene.Get<IContent>(new ContentReference(x)));
+                var content = usages.Select(x => x.ContentLink.ID).Distinct().Select(x => contentLoader.Get<IContent>(new ContentReference(x)));
 
                 var result = new UsagesAdminViewModel.Result
                 {

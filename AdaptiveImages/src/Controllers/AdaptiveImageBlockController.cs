@@ -21,14 +21,14 @@ namespace AdaptiveImages.Controllers;
 [TemplateDescriptor(Inherited = true)]
 public class AdaptiveImageBlockController : AsyncBlockComponent<AdaptiveImage>
 {
-    private readonly IAdaptiveImageUrlBuilder _urlResolver;
+    private readonly IAdaptiveImageUrlBuilder _urlBuilder;
     private readonly IAddonSettings _addonSettings;
 
     public AdaptiveImageBlockController()
     {
         if (AddonSettings.Enabled == false)
             return;
-        _urlResolver = ServiceLocator.Current.GetInstance<IAdaptiveImageUrlBuilder>();
+        _urlBuilder = ServiceLocator.Current.GetInstance<IAdaptiveImageUrlBuilder>();
         _addonSettings = ServiceLocator.Current.GetInstance<IAddonSettings>();
     }
 
@@ -229,14 +229,14 @@ public class AdaptiveImageBlockController : AsyncBlockComponent<AdaptiveImage>
         if (smallTargetWidth != small.Dimensions.Width)
             small.ResizeToWidth(smallTargetWidth);
 
-        var largeSrc = _urlResolver.GetImageUrl(large);
-        var mediumSrc = _urlResolver.GetImageUrl(medium);
-        var smallSrc = _urlResolver.GetImageUrl(small);
+        var largeSrc = _urlBuilder.GetImageUrl(large);
+        var mediumSrc = _urlBuilder.GetImageUrl(medium);
+        var smallSrc = _urlBuilder.GetImageUrl(small);
 
         var sb = new StringBuilder();
         sb.AppendLine("<picture");
-        if (viewData["pictureCssClass"] is string pCssClass && !string.IsNullOrWhiteSpace(pCssClass))
-            sb.Append($" class=\"{WebUtility.HtmlEncode(pCssClass)}\"");
+        if (viewData["pictureCssClass"] is string pictureCssClass && !string.IsNullOrWhiteSpace(pictureCssClass))
+            sb.Append($" class=\"{WebUtility.HtmlEncode(pictureCssClass)}\"");
         sb.AppendLine(">");
 
         var tagAdded = false;

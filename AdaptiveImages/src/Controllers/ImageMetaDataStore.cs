@@ -106,8 +106,8 @@ namespace AdaptiveImages.Controllers
             {
                 // Only options both offered by the provider and sent by the editor are passed, so
                 // unknown IDs are ignored.
-                var updateAsync = await imageProvider.UpdateAsync(payload.Metadata, selectedOptions);
-                return Rest(updateAsync);
+                var updatedMetadata = await imageProvider.UpdateAsync(payload.Metadata, selectedOptions);
+                return Rest(updatedMetadata);
             }
             throw new ArgumentException("Invalid metadata payload");
         }

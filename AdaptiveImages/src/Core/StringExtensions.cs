@@ -10,10 +10,10 @@ namespace AdaptiveImages.Core
 		{
 			if (string.IsNullOrWhiteSpace(s))
 				return "/";
-			var slash = s.Trim();
-			if (slash[slash.Length - 1] != '/')
-				slash = slash + '/';
-			return slash;
+			var trimmed = s.Trim();
+			if (trimmed[trimmed.Length - 1] != '/')
+				trimmed = trimmed + '/';
+			return trimmed;
 		}
 	}
 }

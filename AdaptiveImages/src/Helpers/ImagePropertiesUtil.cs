@@ -10,9 +10,9 @@ internal class ImagePropertiesUtil
     /// </summary>
     public static IEnumerable<(System.Reflection.PropertyInfo property, IContentData containingBlockData)> GetImageProperties<TImageProperty>(IContentData parent) where TImageProperty : BlockData
     {
-        var myImageProperties = new List<(System.Reflection.PropertyInfo property, IContentData containingBlockData)>();
+        var imageProperties = new List<(System.Reflection.PropertyInfo property, IContentData containingBlockData)>();
 
-        myImageProperties.AddRange(
+        imageProperties.AddRange(
             parent
                 .GetType()
                 .GetProperties()
@@ -32,10 +32,10 @@ internal class ImagePropertiesUtil
             // Blocks that are null or unset are skipped.
             if (parentProperty?.GetValue(parent) is BlockData blockDataValue)
             {
-                myImageProperties.AddRange(GetImageProperties<TImageProperty>(blockDataValue));
+                imageProperties.AddRange(GetImageProperties<TImageProperty>(blockDataValue));
             }
         }
 
-        return myImageProperties;
+        return imageProperties;
     }
 }

@@ -46,14 +46,14 @@ public class AdaptiveImagePropertyDataInterceptor : PropertyDataInterceptor<Prop
             return propertyData.Block;
         }
 
-        var ccia = Attribute.GetCustomAttributes(contentProperty, typeof(CultureSpecificImageAttribute)).FirstOrDefault() as CultureSpecificImageAttribute;
+        var cultureSpecificImageAttribute = Attribute.GetCustomAttributes(contentProperty, typeof(CultureSpecificImageAttribute)).FirstOrDefault() as CultureSpecificImageAttribute;
 
         // if localizable and images and alt text are specified to be saved to specific culture, we don't need to check it for master language because it will always return values from localized file
         var localizable = content as ILocalizable;
 
         // Both images and alt text culture specific means the local block is already complete; no
         // master lookup is needed.
-        if (ccia?.Images == true && ccia?.AlternateText == true)
+        if (cultureSpecificImageAttribute?.Images == true && cultureSpecificImageAttribute?.AlternateText == true)
         {
             return propertyData.Block;
         }
@@ -76,7 +76,7 @@ public class AdaptiveImagePropertyDataInterceptor : PropertyDataInterceptor<Prop
 
         AdaptiveImage masterAdaptiveImage = masterValue.Block;
 
-        if (ccia?.Images == true)
+        if (cultureSpecificImageAttribute?.Images == true)
         {
             // Local images are kept and all three sizes take the master alt text.
             localValue.Large.AlternateText = masterAdaptiveImage.Large.AlternateText;
@@ -85,7 +85,7 @@ public class AdaptiveImagePropertyDataInterceptor : PropertyDataInterceptor<Prop
 
             return localValue;
         }
-        else if (ccia?.AlternateText == true)
+        else if (cultureSpecificImageAttribute?.AlternateText == true)
         {
             // The first non-null local alt text, tried Large, then Medium, then Small, becomes the
             // alt text of all three sizes on a copy of the master images.
@@ -98,7 +98,7 @@ public class AdaptiveImagePropertyDataInterceptor : PropertyDataInterceptor<Prop
 
             return localValue;
         }
-        else if (ccia == null || (!ccia.Images && !ccia.AlternateText))
+        else if (cultureSpecificImageAttribute == null || (!cultureSpecificImageAttribute.Images && !cultureSpecificImageAttribute.AlternateText))
         {
             // Nothing culture specific: everything comes from the master language unless the
             // loaded content is itself in its master language.

@@ -57,12 +57,12 @@ public class SingleImagePropertyDataInterceptor : PropertyDataInterceptor<Proper
             return propertyData.Block;
         }
 
-        var ccia = Attribute.GetCustomAttributes(contentProperty, typeof(CultureSpecificImageAttribute)).FirstOrDefault() as CultureSpecificImageAttribute;
+        var cultureSpecificImageAttribute = Attribute.GetCustomAttributes(contentProperty, typeof(CultureSpecificImageAttribute)).FirstOrDefault() as CultureSpecificImageAttribute;
 
         // if localizable and images and alt text are specified to be saved to specific culture, we don't need to check it for master language because it will always return values from localized file
         var localizable = content as ILocalizable;
 
-        if (ccia?.Images == true && ccia?.AlternateText == true)
+        if (cultureSpecificImageAttribute?.Images == true && cultureSpecificImageAttribute?.AlternateText == true)
         {
             return propertyData.Block;
         }
@@ -82,13 +82,13 @@ public class SingleImagePropertyDataInterceptor : PropertyDataInterceptor<Proper
 
         SingleImage masterSingleImage = masterValue.Block;
 
-        if (ccia?.Images == true)
+        if (cultureSpecificImageAttribute?.Images == true)
         {
             localValue.AlternateText = masterSingleImage.AlternateText;
 
             return localValue;
         }
-        else if (ccia?.AlternateText == true)
+        else if (cultureSpecificImageAttribute?.AlternateText == true)
         {
             // Local alt text is kept on a copy of the master image, even when it is null.
             var alt = localValue.AlternateText;
@@ -98,7 +98,7 @@ public class SingleImagePropertyDataInterceptor : PropertyDataInterceptor<Proper
 
             return localValue;
         }
-        else if (ccia == null || (!ccia.Images && !ccia.AlternateText))
+        else if (cultureSpecificImageAttribute == null || (!cultureSpecificImageAttribute.Images && !cultureSpecificImageAttribute.AlternateText))
         {
             // Unlike the AdaptiveImage version, this returns the master value without checking the
             // content's own language.

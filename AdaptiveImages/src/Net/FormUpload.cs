@@ -37,9 +37,9 @@ internal static class FormUpload
 	public static HttpWebResponse MultipartFormDataPost(string postUrl, string userAgent, Dictionary<string, object> postParameters, string authorizationHeaderValue = null, IWebProxy proxy = null)
 	{
 		// A fresh GUID per request keeps the boundary from occurring inside file bytes or values.
-		string text = $"----------{Guid.NewGuid():N}";
-		string contentType = "multipart/form-data; boundary=" + text;
-		byte[] formData = GetMultipartFormData(postParameters, text);
+		string boundary = $"----------{Guid.NewGuid():N}";
+		string contentType = "multipart/form-data; boundary=" + boundary;
+		byte[] formData = GetMultipartFormData(postParameters, boundary);
 		return PostForm(postUrl, userAgent, contentType, formData, authorizationHeaderValue, proxy);
 	}
 
@@ -81,40 +81,40 @@ internal static class FormUpload
 	private static byte[] GetMultipartFormData(Dictionary<string, object> postParameters, string boundary)
 	{
 		Stream stream = new MemoryStream();
-		bool flag = false;
+		bool partWritten = false;
 		// Each part after the first is preceded by CRLF, which ends the previous part's content
 		// before the next boundary.
 		foreach (KeyValuePair<string, object> postParameter in postParameters)
 		{
-			if (flag)
+			if (partWritten)
 			{
 				stream.Write(encoding.GetBytes("\r\n"), 0, encoding.GetByteCount("\r\n"));
 			}
-			flag = true;
+			partWritten = true;
 			if (postParameter.Value is FileParameter fileParameter)
 			{
 				// A missing filename falls back to the field name; a missing content type to
 				// application/octet-stream.
-				string s = string.Format("--{0}\r\nContent-Disposition: form-data; name=\"{1}\"; filename=\"{2}\"\r\nContent-Type: {3}\r\n\r\n", boundary, postParameter.Key, fileParameter.FileName ?? postParameter.Key, fileParameter.ContentType ?? "application/octet-stream");
-				stream.Write(encoding.GetBytes(s), 0, encoding.GetByteCount(s));
+				string fileHeader = string.Format("--{0}\r\nContent-Disposition: form-data; name=\"{1}\"; filename=\"{2}\"\r\nContent-Type: {3}\r\n\r\n", boundary, postParameter.Key, fileParameter.FileName ?? postParameter.Key, fileParameter.ContentType ?? "application/octet-stream");
+				stream.Write(encoding.GetBytes(fileHeader), 0, encoding.GetByteCount(fileHeader));
 				stream.Write(fileParameter.File, 0, fileParameter.File.Length);
 			}
 			else
 			{
 				// Non-file values are written with their ToString form.
-				string s2 = $"--{boundary}\r\nContent-Disposition: form-data; name=\"{postParameter.Key}\"\r\n\r\n{postParameter.Value}";
-				stream.Write(encoding.GetBytes(s2), 0, encoding.GetByteCount(s2));
+				string field = $"--{boundary}\r\nContent-Disposition: form-data; name=\"{postParameter.Key}\"\r\n\r\n{postParameter.Value}";
+				stream.Write(encoding.GetBytes(field), 0, encoding.GetByteCount(field));
 			}
 		}
 		// The closing boundary has a trailing "--"; an empty dictionary yields only this
 		// terminator.
-		string s3 = "\r\n--" + boundary + "--\r\n";
-		stream.Write(encoding.GetBytes(s3), 0, encoding.GetByteCount(s3));
+		string footer = "\r\n--" + boundary + "--\r\n";
+		stream.Write(encoding.GetBytes(footer), 0, encoding.GetByteCount(footer));
 		// Rewinds so the whole buffer can be read back into the array.
 		stream.Position = 0L;
-		byte[] array = new byte[stream.Length];
-		stream.Read(array, 0, array.Length);
+		byte[] formData = new byte[stream.Length];
+		stream.Read(formData, 0, formData.Length);
 		stream.Close();
-		return array;
+		return formData;
 	}
 }

@@ -129,11 +129,11 @@ namespace AdaptiveImages.Providers
 
 			// Media types that implement IImageSize already carry their dimensions, so the blob is
 			// never read for them.
-			if (imageData is IImageSize widthAndHeight)
+			if (imageData is IImageSize imageSize)
 			{
-				asset.Width = widthAndHeight.Width;
-				asset.Height = widthAndHeight.Height;
-				asset.Filesize = widthAndHeight.Filesize;
+				asset.Width = imageSize.Width;
+				asset.Height = imageSize.Height;
+				asset.Filesize = imageSize.Filesize;
 			}
 			else
 			{

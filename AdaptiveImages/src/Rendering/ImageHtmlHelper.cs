@@ -114,21 +114,21 @@ namespace AdaptiveImages.Rendering
                     if (!ignoreConstraints)
                     {
                         var settingsCoordinates = image.GetCropSettings();
-                        ProportionsAttribute formFactor;
+                        ProportionsAttribute proportions;
 
                         if (adaptive != null)
                         {
                             // Enum.Parse requires the image property name to match a FormFactor
                             // member exactly, including case. Otherwise it throws
                             // ArgumentException.
-                            formFactor = ProportionsAttribute.ResolveDefault(containingInstance.GetValidationAttributes<ProportionsAttribute>(members[1].Name,
+                            proportions = ProportionsAttribute.ResolveDefault(containingInstance.GetValidationAttributes<ProportionsAttribute>(members[1].Name,
                                 (FormFactor)Enum.Parse(typeof(FormFactor), imageProperty.Name)));
                             size = containingInstance.GetValidationAttributes<SizeAttribute>(members[1].Name,
                                 (FormFactor)Enum.Parse(typeof(FormFactor), imageProperty.Name)).FirstOrDefault();
                         }
                         else
                         {
-                            formFactor = ProportionsAttribute.ResolveDefault(containingInstance.GetValidationAttributes<ProportionsAttribute>(imageProperty.Name));
+                            proportions = ProportionsAttribute.ResolveDefault(containingInstance.GetValidationAttributes<ProportionsAttribute>(imageProperty.Name));
                             size = containingInstance.GetValidationAttributes<SizeAttribute>(imageProperty.Name).FirstOrDefault();
                         }
 
@@ -137,13 +137,13 @@ namespace AdaptiveImages.Rendering
                         // coordinates exist, the proportions alone set the crop.
                         if (settingsCoordinates.HasValue && settingsCoordinates.WouldAffectImage(image))
                         {
-                            if (formFactor != null)
-                                settingsCoordinates.TweakTo(formFactor);
+                            if (proportions != null)
+                                settingsCoordinates.TweakTo(proportions);
 
                             settings.Crop(settingsCoordinates);
                         }
-                        else if (formFactor != null)
-                            settings.Crop(formFactor);
+                        else if (proportions != null)
+                            settings.Crop(proportions);
                     }
                 }
             }
@@ -359,7 +359,7 @@ namespace AdaptiveImages.Rendering
 
                             size = containingInstance.GetValidationAttributes<SizeAttribute>(imageProperty.Name, formFactor).FirstOrDefault();
 
-                            var settingsCoordinates = containingInstance
+                            var proportionsAttributes = containingInstance
                                 .GetValidationAttributes<ProportionsAttribute>(imageProperty.Name, formFactor);
 
                             // Stored coordinates count as current only when they were set
@@ -369,20 +369,20 @@ namespace AdaptiveImages.Rendering
                                 ? originalCoordinates
                                 : null;
 
-                            var formFactorForProps = ProportionsAttribute.ResolveCurrent(settingsCoordinates, currentSettingsCoordinates, formFactor);
+                            var proportions = ProportionsAttribute.ResolveCurrent(proportionsAttributes, currentSettingsCoordinates, formFactor);
 
                             if (originalCoordinates.HasValue && originalCoordinates.WouldAffectImage(singleImage))
                             {
-                                if (formFactorForProps != null)
-                                    originalCoordinates.TweakTo(formFactorForProps);
+                                if (proportions != null)
+                                    originalCoordinates.TweakTo(proportions);
 
                                 // ResetCropping clears any cropping set earlier before the stored
                                 // coordinates are applied, so the editor's crop is not layered on
                                 // top of another crop.
                                 settings.ResetCropping().Crop(originalCoordinates);
                             }
-                            else if (formFactorForProps != null)
-                                settings.Crop(formFactorForProps);
+                            else if (proportions != null)
+                                settings.Crop(proportions);
                         }
                     }
                 }

@@ -35,13 +35,13 @@ namespace AdaptiveImages.Shell
             var context = httpContextAccessor.HttpContext;
             // The editing shell sends the reference of the content being edited in this header.
             // Without it there is no master version to compare against.
-            var referer = context?.Request.Headers["X-EPiCurrentContentContext"].FirstOrDefault();
-            if (string.IsNullOrWhiteSpace(referer))
+            var currentContentContext = context?.Request.Headers["X-EPiCurrentContentContext"].FirstOrDefault();
+            if (string.IsNullOrWhiteSpace(currentContentContext))
             {
                 return null;
             }
 
-            if (!ContentReference.TryParse(referer, out var contentReference))
+            if (!ContentReference.TryParse(currentContentContext, out var contentReference))
             {
                 return null;
             }
@@ -112,11 +112,11 @@ namespace AdaptiveImages.Shell
         internal static bool ShouldRequireImage(ExtendedMetadata metadata, IEnumerable<Attribute> attributes, IContentLoader contentLoader, IHttpContextAccessor httpContextAccessor)
         {
             var isCultureSpecific = IsCultureSpecific(attributes).Images;
-            var requredImageAttribute = attributes?.Where(x => x is RequiredImageAttribute).FirstOrDefault() as RequiredImageAttribute;
+            var requiredImageAttribute = attributes?.Where(x => x is RequiredImageAttribute).FirstOrDefault() as RequiredImageAttribute;
 
             // Without a RequiredImageAttribute that has Images set, an image is never required,
             // whatever the language.
-            if (requredImageAttribute == null || !requredImageAttribute.Images)
+            if (requiredImageAttribute == null || !requiredImageAttribute.Images)
             {
                 return false;
             }

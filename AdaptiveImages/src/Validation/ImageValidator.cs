@@ -131,7 +131,7 @@ public abstract class ImageValidator
     /// Errors at the given severity; it returns nothing and stops after the first proportions error
     /// for a cropped image.
     /// </summary>
-    internal virtual void Validate(string singlImagePropertyName, string? relatedPropertyName, SingleImage? image,
+    internal virtual void Validate(string singleImagePropertyName, string? relatedPropertyName, SingleImage? image,
         ProportionsAttribute? proportionsConstraint = null, SizeAttribute? sizeConstraint = null, CropSettings? cropSettings = null,
         ValidationErrorSeverity severity = ValidationErrorSeverity.Error)
     {
@@ -166,7 +166,7 @@ public abstract class ImageValidator
         // The description key includes the variant name only for adaptive images, which pass a
         // related property name; single images use the shared cropped or original text.
         var imageDesc = !string.IsNullOrWhiteSpace(relatedPropertyName)
-            ? GetLocalizedString($"/adaptiveimages/validation/imageDescriptions/{singlImagePropertyName.ToLower()}/{(cropped ? "cropped" : "original")}")
+            ? GetLocalizedString($"/adaptiveimages/validation/imageDescriptions/{singleImagePropertyName.ToLower()}/{(cropped ? "cropped" : "original")}")
             : GetLocalizedString($"/adaptiveimages/validation/imageDescriptions/{(cropped ? "cropped" : "original")}");
 
         if (sizeConstraint is not null)
@@ -175,7 +175,7 @@ public abstract class ImageValidator
             {
                 Errors.Add(new ValidationError
                 {
-                    PropertyName = singlImagePropertyName,
+                    PropertyName = singleImagePropertyName,
                     RelatedProperties = string.IsNullOrWhiteSpace(relatedPropertyName) ? Array.Empty<string>() : new [] { relatedPropertyName },
                     ErrorMessage = string.Format(GetLocalizedString("/adaptiveimages/validation/notWideEnough"), imageDesc, sizeConstraint.MinimumWidth),
                     Severity = severity
@@ -186,7 +186,7 @@ public abstract class ImageValidator
             {
                 Errors.Add(new ValidationError
                 {
-                    PropertyName = singlImagePropertyName,
+                    PropertyName = singleImagePropertyName,
                     RelatedProperties = string.IsNullOrWhiteSpace(relatedPropertyName) ? Array.Empty<string>() : new [] { relatedPropertyName },
                     ErrorMessage = string.Format(GetLocalizedString("/adaptiveimages/validation/notTallEnough"), imageDesc, sizeConstraint.MinimumHeight),
                     Severity = severity
@@ -208,7 +208,7 @@ public abstract class ImageValidator
                 {
                     Errors.Add(new ValidationError
                     {
-                        PropertyName = singlImagePropertyName,
+                        PropertyName = singleImagePropertyName,
                         RelatedProperties = string.IsNullOrWhiteSpace(relatedPropertyName) ? Array.Empty<string>() : new [] { relatedPropertyName },
                         ErrorMessage = string.Format(GetLocalizedString("/adaptiveimages/validation/proportionsConstraint"), imageDesc, proportionsConstraint.X, proportionsConstraint.Y),
                         Severity = severity
@@ -284,7 +284,7 @@ public abstract class ImageValidator
 
                         Errors.Add(new ValidationError
                         {
-                            PropertyName = singlImagePropertyName,
+                            PropertyName = singleImagePropertyName,
                             RelatedProperties = string.IsNullOrWhiteSpace(relatedPropertyName) ? Array.Empty<string>() : new [] { relatedPropertyName },
                             ErrorMessage = errorMessage,
                             Severity = severity
@@ -429,20 +429,20 @@ public abstract class ImageValidator
                 string publishedSerialized;
                 // AdaptiveImage is checked before SingleImage so a value that matches both is
                 // compared as the adaptive type; mixed types throw and land in the catch below.
-                if (publishedValue is AdaptiveImage img
-                    && currentValue is AdaptiveImage currImg)
+                if (publishedValue is AdaptiveImage publishedAdaptiveImage
+                    && currentValue is AdaptiveImage currentAdaptiveImage)
                 {
-                    currentSerialized = currImg.ToJson();
-                    publishedSerialized = img.ToJson();
+                    currentSerialized = currentAdaptiveImage.ToJson();
+                    publishedSerialized = publishedAdaptiveImage.ToJson();
                 }
                 else
                 {
-                    var img2 = publishedValue as SingleImage;
-                    if (img2 is not null
-                        && currentValue is SingleImage currImg2)
+                    var publishedSingleImage = publishedValue as SingleImage;
+                    if (publishedSingleImage is not null
+                        && currentValue is SingleImage currentSingleImage)
                     {
-                        currentSerialized = currImg2.ToJson();
-                        publishedSerialized = img2.ToJson();
+                        currentSerialized = currentSingleImage.ToJson();
+                        publishedSerialized = publishedSingleImage.ToJson();
                     }
                     else
                     {

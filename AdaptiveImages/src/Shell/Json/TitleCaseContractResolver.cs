@@ -10,10 +10,10 @@ namespace AdaptiveImages.Shell.Json
     {
         protected override string ResolvePropertyName(string propertyName)
         {
-            var ti = CultureInfo.InvariantCulture.TextInfo;
+            var textInfo = CultureInfo.InvariantCulture.TextInfo;
             // Capitalizes only the first letter and leaves the rest as they are, so imageUrl
             // becomes ImageUrl.
-            return ti.ToUpper(propertyName[0]) + propertyName[1..];
+            return textInfo.ToUpper(propertyName[0]) + propertyName[1..];
         }
     }
 }

@@ -26,7 +26,7 @@ namespace AdaptiveImages.Shell.Json.Serialization
             }
 
             string propertyName;
-            PropertyInfo? baseFeatureProperty = null;
+            PropertyInfo? imageProperty = null;
 
             while (reader.Read())
             {
@@ -43,31 +43,31 @@ namespace AdaptiveImages.Shell.Json.Serialization
                             throw new AdaptiveImagesException("Unexpected empty property name");
                         }
 
-                        // An unknown name leaves baseFeatureProperty null, so its value is skipped
+                        // An unknown name leaves imageProperty null, so its value is skipped
                         // rather than failing.
-                        baseFeatureProperty = typeof(SingleImage).GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                        imageProperty = typeof(SingleImage).GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                         break;
                     case JsonTokenType.String:
-                        if (baseFeatureProperty != null)
+                        if (imageProperty != null)
                         {
                             string propertyValueString = reader.GetString();
-                            baseFeatureProperty.SetValue(singleImage, propertyValueString);
+                            imageProperty.SetValue(singleImage, propertyValueString);
                         }
                         break;
                     // Width and Height are read as Int32 and all other numbers as Double; a
                     // fractional Width would throw in GetInt32.
                     case JsonTokenType.Number:
-                        if (baseFeatureProperty != null)
+                        if (imageProperty != null)
                         {
                             // JSON null tokens are not handled, so a null value leaves the
                             // property at its default.
-                            if (baseFeatureProperty.Name is "Width" or "Height")
+                            if (imageProperty.Name is "Width" or "Height")
                             {
-                                baseFeatureProperty.SetValue(singleImage, reader.GetInt32());
+                                imageProperty.SetValue(singleImage, reader.GetInt32());
                             }
                             else
                             {
-                                baseFeatureProperty.SetValue(singleImage, reader.GetDouble());
+                                imageProperty.SetValue(singleImage, reader.GetDouble());
                             }
                         }
                         break;

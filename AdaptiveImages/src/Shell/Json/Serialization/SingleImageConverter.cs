@@ -33,7 +33,7 @@ namespace AdaptiveImages.Shell.Json.Serialization
                 : new SingleImage();
 
             string? propertyName;
-            PropertyInfo? baseFeatureProperty = null;
+            PropertyInfo? imageProperty = null;
 
             // Reads up to the image's own EndObject, so the tokens after it are left to the caller.
             while (reader.Read() && reader.TokenType != JsonTokenType.EndObject)
@@ -47,25 +47,25 @@ namespace AdaptiveImages.Shell.Json.Serialization
                             throw new AdaptiveImagesException("Unexpected empty property name");
                         }
 
-                        baseFeatureProperty = typeof(SingleImage).GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                        imageProperty = typeof(SingleImage).GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                         break;
                     case JsonTokenType.String:
-                        if (baseFeatureProperty != null)
+                        if (imageProperty != null)
                         {
                             var propertyValueString = reader.GetString();
-                            baseFeatureProperty.SetValue(singleImage, propertyValueString);
+                            imageProperty.SetValue(singleImage, propertyValueString);
                         }
                         break;
                     case JsonTokenType.Number:
-                        if (baseFeatureProperty != null)
+                        if (imageProperty != null)
                         {
-                            if (baseFeatureProperty.Name is "Width" or "Height")
+                            if (imageProperty.Name is "Width" or "Height")
                             {
-                                baseFeatureProperty.SetValue(singleImage, reader.GetInt32());
+                                imageProperty.SetValue(singleImage, reader.GetInt32());
                             }
                             else
                             {
-                                baseFeatureProperty.SetValue(singleImage, reader.GetDouble());
+                                imageProperty.SetValue(singleImage, reader.GetDouble());
                             }
                         }
                         break;
