@@ -42,7 +42,7 @@ namespace AdaptiveImages.Controllers
         /// <exception cref="ArgumentException">On empty owner content id.</exception>
         /// <exception cref="ArgumentNullException">On null or empty required arguments.</exception>
         [HttpPost]
-        [Authorize(Roles = "CmsAdmins, AdaptiveImagesAdmins, CmsEditors, AdaptiveImagesEditors")]
+        [Authorize(Roles = AuthorizeGroups.EditorsAndAdmins)]
         public ActionResult Post([FromBody] Dto parameters)
         {
             // When the add-on is disabled the store reports 404 instead of failing validation, so

@@ -158,10 +158,10 @@ internal static class ImageProcessingUtil
             var right = Math.Max(0, cropright is > 0 ? image.Width - (int)cropright : 0);
             var bottom = Math.Max(0, cropbottom is > 0 ? image.Height - (int)cropbottom : 0);
 
-            var finalCropWidth = image.Width - (int)(cropleft ?? 0) - right;
-            var finalCropHeight = image.Height - (int)(croptop ?? 0) - bottom;
+            var finalCropWidth = image.Width - (cropleft ?? 0) - right;
+            var finalCropHeight = image.Height - (croptop ?? 0) - bottom;
 
-            image.Mutate(x => x.Crop(new Rectangle((int)(cropleft ?? 0), (int)(croptop ?? 0), finalCropWidth, finalCropHeight)));
+            image.Mutate(x => x.Crop(new Rectangle(cropleft ?? 0, croptop ?? 0, finalCropWidth, finalCropHeight)));
         }
 
         if (width is not null || height is not null)

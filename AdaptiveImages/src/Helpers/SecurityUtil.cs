@@ -20,7 +20,6 @@ internal static class SecurityUtil
     /// there is no claims identity or no usable address.
     /// </summary>
     public static string? GetEmail(this IPrincipal? principal)
-
     {
         if (principal is null)
             return null;

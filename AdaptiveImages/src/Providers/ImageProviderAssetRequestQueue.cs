@@ -51,7 +51,7 @@ namespace AdaptiveImages.Providers
             VerifyParameters(imageId, providerName);
 
             var key = $"{providerName}_{imageId}";
-            _queue.TryRemove(key, out var value);
+            _queue.TryRemove(key, out _);
             _logger.Debug($"Removed image with ID {imageId} from provider {providerName} from download queue");
         }
 

@@ -213,7 +213,7 @@ namespace AdaptiveImages.Rendering
 
             // An alt attribute is always written, empty when no text is set.
             image.MergeAttribute("alt", settings.AlternateText ?? "");
-            image.MergeAttribute("src", imageUrl.ToString());
+            image.MergeAttribute("src", imageUrl);
 
             if (!string.IsNullOrWhiteSpace(settings.CssClass))
                 image.AddCssClass(settings.CssClass);

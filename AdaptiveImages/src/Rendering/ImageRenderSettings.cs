@@ -29,7 +29,7 @@ namespace AdaptiveImages.Rendering
         {
         }
 
-        public ImageRenderSettings(SingleImage singleImage, Core.IDimensions cropToSize) : this(singleImage, null, null)
+        public ImageRenderSettings(SingleImage singleImage, IDimensions cropToSize) : this(singleImage, null, null)
         {
             if (cropToSize.Width > 0 && cropToSize.Height > 0)
             {
@@ -155,7 +155,7 @@ namespace AdaptiveImages.Rendering
                     }
 
                     // fixes distorted images as a result of mixing px with %
-                    double widthScale = (double)_resizeWidth.Value / (double)Image.Width;
+                    double widthScale = (double)_resizeWidth.Value / Image.Width;
                     return new Dimensions {
                         Width = _resizeWidth.Value,
                         Height = (int)Math.Round(Image.Height * widthScale)
@@ -178,7 +178,7 @@ namespace AdaptiveImages.Rendering
         {
             get
             {
-                return (double)CurrentUncroppedDimensions.Width / (double)Image.Width;
+                return (double)CurrentUncroppedDimensions.Width / Image.Width;
             }
         }
         /// <summary>
@@ -215,7 +215,7 @@ namespace AdaptiveImages.Rendering
                         else
                         {
                             // Need to generate multiplier from calculated figures
-                            multiplier = (double)CurrentUncroppedDimensions.Width / (double)Cropping.Width;
+                            multiplier = (double)CurrentUncroppedDimensions.Width / Cropping.Width;
                         }
 
                         return new Dimensions
@@ -490,16 +490,16 @@ namespace AdaptiveImages.Rendering
             if (Cropped)
             {
                 if (!cropSettings.Left.HasValue)
-                    cropSettings.Left = cropSettings.Left ?? Cropping.Left ?? default(int);
+                    cropSettings.Left = Cropping.Left ?? default(int);
 
                 if (!cropSettings.Right.HasValue)
-                    cropSettings.Right = cropSettings.Right ?? Cropping.Right ?? default(int);
+                    cropSettings.Right = Cropping.Right ?? default(int);
 
                 if (!cropSettings.Top.HasValue)
-                    cropSettings.Top = cropSettings.Top ?? Cropping.Top ?? default(int);
+                    cropSettings.Top = Cropping.Top ?? default(int);
 
                 if (!cropSettings.Bottom.HasValue)
-                    cropSettings.Bottom = cropSettings.Bottom ?? Cropping.Bottom ?? default(int);
+                    cropSettings.Bottom = Cropping.Bottom ?? default(int);
             }
 
             Cropping = cropSettings;

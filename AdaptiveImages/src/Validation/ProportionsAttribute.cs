@@ -53,7 +53,7 @@ public class ProportionsAttribute : ImageValidationAttribute, IProportions, IEqu
         {
             // An unnamed preset is named after its ratio, or "Any" when free form, so Equals can
             // still tell unnamed presets apart.
-            Name = IsFreeForm ? Name = "Any" : $"{X}:{Y}";
+            Name = IsFreeForm ? "Any" : $"{X}:{Y}";
         }
 
         IsDefault = isDefault;

@@ -179,7 +179,7 @@ public class RequiredImageAttribute : ImageValidationAttribute
                 var singleImage = adaptiveImage[formFactorValue.ToString()] as SingleImage;
 
                 // Does the form factor match the input and should we validate the value?
-                if (FormFactor.HasFlag((FormFactor) formFactorValue) && Images)
+                if (FormFactor.HasFlag(formFactorValue) && Images)
                 {
                     // Does the image not validate?
                     if (singleImage == null || singleImage.IsSet() == false)

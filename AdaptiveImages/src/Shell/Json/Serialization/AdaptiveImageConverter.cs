@@ -50,8 +50,7 @@ namespace AdaptiveImages.Shell.Json.Serialization
                     case JsonTokenType.String:
                         if (imageProperty != null)
                         {
-                            string propertyValueString = reader.GetString();
-                            imageProperty.SetValue(singleImage, propertyValueString);
+                            imageProperty.SetValue(singleImage, reader.GetString());
                         }
                         break;
                     // Width and Height are read as Int32 and all other numbers as Double; a

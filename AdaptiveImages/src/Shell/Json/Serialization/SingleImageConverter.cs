@@ -29,7 +29,7 @@ namespace AdaptiveImages.Shell.Json.Serialization
             // With a service container the image is created as a proper block with a property bag;
             // without one a plain instance is used.
             var singleImage = HasBlockPropertyFactory
-                ? (SingleImage)_blockPropertyFactory.Service.Create(new Guid("bb4ba9aa-aa76-4167-91af-9e1f297076fb"))
+                ? (SingleImage)_blockPropertyFactory.Service.Create(new Guid(SingleImage.ContentTypeGuid))
                 : new SingleImage();
 
             string? propertyName;
@@ -52,8 +52,7 @@ namespace AdaptiveImages.Shell.Json.Serialization
                     case JsonTokenType.String:
                         if (imageProperty != null)
                         {
-                            var propertyValueString = reader.GetString();
-                            imageProperty.SetValue(singleImage, propertyValueString);
+                            imageProperty.SetValue(singleImage, reader.GetString());
                         }
                         break;
                     case JsonTokenType.Number:
@@ -82,8 +81,7 @@ namespace AdaptiveImages.Shell.Json.Serialization
         {
             if (value is not null)
             {
-                var singleImage = value;
-                ImageConverterHelpers.WriteSingleImage(ref writer, singleImage, options);
+                ImageConverterHelpers.WriteSingleImage(ref writer, value, options);
                 // Flush pushes the written object to the output before the converter returns.
                 writer.Flush();
             }
