@@ -125,7 +125,7 @@ namespace AdaptiveImages.Admin
                         // image value here must have all three set.
                         var img = (AdaptiveImage)adaptive.Value;
 
-                        // cache entry found?
+                        // image used here?
                         if (img.Large.Provider == provider && (string.IsNullOrEmpty(imageId) || img.Large.Id == imageId)
                             || (img.Medium.Provider == provider && (string.IsNullOrEmpty(imageId) || img.Medium.Id == imageId)
                                 || (img.Small.Provider == provider && (string.IsNullOrEmpty(imageId) || img.Small.Id == imageId))))
@@ -144,7 +144,7 @@ namespace AdaptiveImages.Admin
                         // A SingleImage property holds one provider and ID pair to compare.
                         var img = (SingleImage)single.Value;
 
-                        // cache entry found?
+                        // image used here?
                         if (img.Provider == provider)
                         {
                             if (string.IsNullOrEmpty(imageId) || img.Id == imageId)

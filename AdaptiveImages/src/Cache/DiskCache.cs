@@ -58,7 +58,7 @@ namespace AdaptiveImages.Cache
         }
 
         /// <summary>
-        /// Sets up a path corresponiding to the provider of the image
+        /// Sets up a path corresponding to the provider of the image
         /// </summary>
         /// <param name="providerName"></param>
         /// <param name="filename"></param>

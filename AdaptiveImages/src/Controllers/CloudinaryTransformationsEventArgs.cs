@@ -9,7 +9,7 @@ namespace AdaptiveImages.Controllers
     class CloudinaryTransformationsEventArgs 
     {
         /// <summary>
-        /// Instantiates a new image tranformations event.
+        /// Instantiates a new image transformations event.
         /// </summary>
         /// <param name="originalImage">The original image that was served.</param>
         /// <param name="imageId">The viewed image's ID on the remote image provider service.</param>

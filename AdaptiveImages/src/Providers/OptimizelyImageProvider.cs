@@ -168,12 +168,12 @@ namespace AdaptiveImages.Providers
 						// width takes the stored height.
 						asset.Width = invert
 							? imageInfo.Height // we return the transposed value
-							: imageInfo.Width; // use the normals size
+							: imageInfo.Width; // use the normal size
 
 						// Check if the dimensions were inverted by the EXIF data
 						asset.Height = invert
 							? imageInfo.Width // we return the transposed value
-							: imageInfo.Height; // use the normals size
+							: imageInfo.Height; // use the normal size
 					}
 
 					CacheManager.Insert(cacheKey, asset);

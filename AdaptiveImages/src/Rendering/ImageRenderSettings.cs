@@ -103,7 +103,7 @@ namespace AdaptiveImages.Rendering
             {
                 _cropSettings = value;
 
-                // Fix 100 % width/height fucking things up for you:
+                // A zero width or height stands for the whole edge of the image:
                 if (_cropSettings.Width == 0)
                 {
                     _cropSettings.Right = Image.Width;
@@ -521,7 +521,7 @@ namespace AdaptiveImages.Rendering
 
         #endregion
 
-        #region Private properties
+        #region State
 
         public bool Resized { get; protected set; }
 
@@ -530,7 +530,7 @@ namespace AdaptiveImages.Rendering
         public bool Thumbnail { get; set; }
         #endregion
 
-        #region Pivate methods
+        #region Private properties
 
         private bool CroppedScaledImage { get; set; }
         #endregion

@@ -11,7 +11,7 @@ namespace AdaptiveImages.TinyMce
         Ask = 0,
 
         /// <summary>
-        /// Convert all images to Adaptive Images automaticlly
+        /// Convert all images to Adaptive Images automatically
         /// </summary>
         AlwaysConvert = 1,
 

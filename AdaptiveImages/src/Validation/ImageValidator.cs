@@ -219,7 +219,7 @@ public abstract class ImageValidator
                 }
             }
             /**
-            * Ensure the the edges of the crop adjustments fit within the source image.
+            * Ensure the edges of the crop adjustments fit within the source image.
             */
             else if (!proportionsConstraint.IsFreeForm)
             {

@@ -119,7 +119,7 @@ internal static class Reflection
     }
 
     /// <summary>
-    /// Equalses the or assignable from.
+    /// True when target is source or can be assigned from it.
     /// </summary>
     /// <param name="target">The target.</param>
     /// <param name="source">The source.</param>
@@ -131,7 +131,7 @@ internal static class Reflection
     }
 
     /// <summary>
-    /// Equalses the or assignable to.
+    /// True when target is source or can be assigned to it.
     /// </summary>
     /// <param name="target">The target.</param>
     /// <param name="source">The source.</param>

@@ -31,7 +31,7 @@ namespace AdaptiveImages.Validation;
 /// </code>
 /// </example>
 /// <example>
-/// Validates that the medium form factor of an an adaptive image property is not null
+/// Validates that the medium form factor of an adaptive image property is not null
 /// <code lang="C#">
 /// [RequiredImage(FormFactor.Medium)]
 /// public virtual AdaptiveImage HeroImage { get; set; }
@@ -72,7 +72,7 @@ public class RequiredImageAttribute : ImageValidationAttribute
     /// </summary>
     /// <value><c>true</c> if images are validated, otherwise <c>false</c></value>
     /// <example>
-    /// Validates the the medium form factor property is not null, but not its caption.
+    /// Validates the medium form factor property is not null, but not its caption.
     /// <code lang="C#">
     /// [RequiredImage(Images = false)]
     /// public virtual AdaptiveImage HeroImage { get; set; }
