@@ -84,10 +84,10 @@ namespace AdaptiveImages.Rendering
             StringBuilder sb = new StringBuilder();
             // The three form factors match property names on the adaptive image, and run Large,
             // Medium, Small in that order to build sources before the fallback img.
-            foreach (FormFactor ff in new[] { FormFactor.Large, FormFactor.Medium, FormFactor.Small })
+            foreach (FormFactor formFactor in new[] { FormFactor.Large, FormFactor.Medium, FormFactor.Small })
             {
 
-                SingleImage image = (SingleImage)content.GetType().GetProperty(ff.ToString()).GetValue(content);
+                SingleImage image = (SingleImage)content.GetType().GetProperty(formFactor.ToString()).GetValue(content);
                 if (image.IsSet())
                 {
                     // Width limits are set below per form factor, so no maximum is passed here.
@@ -99,21 +99,21 @@ namespace AdaptiveImages.Rendering
                     Validation.SizeAttribute size = null;
                     if (!ignoreConstraints)
                     {
-                        CropSettings cs = image.GetCropSettings();
-                        size = model.GetValidationAttributes<Validation.SizeAttribute>(property.Name, ff).FirstOrDefault();
-                        Validation.ProportionsAttribute proportions = Validation.ProportionsAttribute.ResolveDefault(model.GetValidationAttributes<Validation.ProportionsAttribute>(property.Name, ff));
+                        CropSettings cropSettings = image.GetCropSettings();
+                        size = model.GetValidationAttributes<Validation.SizeAttribute>(property.Name, formFactor).FirstOrDefault();
+                        Validation.ProportionsAttribute proportions = Validation.ProportionsAttribute.ResolveDefault(model.GetValidationAttributes<Validation.ProportionsAttribute>(property.Name, formFactor));
 
                         // Stored crops are used only when they would change the image; otherwise
                         // the default proportion chooses the crop.
-                        if (cs.HasValue && cs.WouldAffectImage(image))
+                        if (cropSettings.HasValue && cropSettings.WouldAffectImage(image))
                         {
                             if (proportions != null)
                             {
                                 // CropSettings are hinted and snapped to desired proportions
-                                cs.TweakTo(proportions);
+                                cropSettings.TweakTo(proportions);
                             }
 
-                            settings.Crop(cs);
+                            settings.Crop(cropSettings);
                         }
                         else if (proportions != null)
                         {
@@ -125,7 +125,7 @@ namespace AdaptiveImages.Rendering
                     DefaultSizeResolver sizeResolver = new DefaultSizeResolver(maximumWidth: maximumWidth, ignoreConstraints: ignoreConstraints);
                     int nextWidth = 0;
                     int? nextQuality = null;
-                    switch (ff)
+                    switch (formFactor)
                     {
                         case FormFactor.Large:
                             if (largeWidth.HasValue)
@@ -169,7 +169,7 @@ namespace AdaptiveImages.Rendering
                         settings.AlternateText = altText;
 
 
-                    switch (ff)
+                    switch (formFactor)
                     {
                         case FormFactor.Large:
                             // Turns the rendered img into a picture source. With a breakpoint of
@@ -294,7 +294,7 @@ namespace AdaptiveImages.Rendering
 
             if (!ignoreConstraints)
             {
-                CropSettings cs = image.GetCropSettings();
+                CropSettings cropSettings = image.GetCropSettings();
 
                 Validation.ProportionsAttribute proportions;
                 if (parentAdaptiveImage != null)
@@ -310,15 +310,15 @@ namespace AdaptiveImages.Rendering
                 }
 
 
-                if (cs.HasValue && cs.WouldAffectImage(image))
+                if (cropSettings.HasValue && cropSettings.WouldAffectImage(image))
                 {
                     if (proportions != null)
                     {
                         // CropSettings are hinted and snapped to desired proportions
-                        cs.TweakTo(proportions);
+                        cropSettings.TweakTo(proportions);
                     }
 
-                    imageSettings.Crop(cs);
+                    imageSettings.Crop(cropSettings);
                 }
                 else if (proportions != null)
                 {
@@ -394,7 +394,7 @@ namespace AdaptiveImages.Rendering
 
             // alt is always written, empty when unset, so the img is never missing the attribute.
             tagBuilder.MergeAttribute("alt", settings.AlternateText ?? "");
-            tagBuilder.MergeAttribute("src", url.ToString());
+            tagBuilder.MergeAttribute("src", url);
 
             if (!string.IsNullOrWhiteSpace(settings.CssClass))
                 tagBuilder.AddCssClass(settings.CssClass);
